@@ -48,8 +48,8 @@ namespace PelraRo
         private void CheckPowerStatusAndNotify()
         {
             DrPowerInfo drPowerInfo = GetPowerStatus();
-            DrPowerRecordDataAccess.SetDrPowerRecordData(DrPowerRecordDataAccess.RecordType.SwitchOn, drPowerInfo.FunctionEnable);
-            DrPowerRecordDataAccess.SetDrPowerRecordData(DrPowerRecordDataAccess.RecordType.LowVoltage, drPowerInfo.LowVoltageDetected);
+            DrPowerRecordDataAccess.SetDrPowerRecordData(DrPowerRecordDataAccess.RecordType.DrPowerSwitchOn, drPowerInfo.FunctionEnable);
+            DrPowerRecordDataAccess.SetDrPowerRecordData(DrPowerRecordDataAccess.RecordType.LowVoltageDetected, drPowerInfo.LowVoltageDetected);
             DrPowerCommonLib.DebugTool.WriteLine(String.Format("Dr. Power Info , Switch On : {0} ; Low Voltage Detected : {1}",
                 drPowerInfo.FunctionEnable.ToString(), drPowerInfo.LowVoltageDetected.ToString()));
         }

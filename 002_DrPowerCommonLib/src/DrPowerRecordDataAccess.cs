@@ -24,7 +24,8 @@ namespace DrPowerCommonLib
             DrPowerSwitchOn = 0,
             LowVoltageDetected = 1,
             DebugFlag = 2,
-            EnableNotifyFlag = 3
+            EnableNotifyFlag = 3,
+            ProcessList = 4
         }
 
         public DrPowerRecordDataAccess()
@@ -158,9 +159,9 @@ namespace DrPowerCommonLib
             try
             {
                 RegistryKey rk = Registry.LocalMachine.OpenSubKey(KEY_DR_POWER_SERVICE, false);
-                // Parsed as a 16-bit value, so anything above 32767 throws and yields 1000; a
-                // missing value gives 0, not 1000.
-                int value = Convert.ToInt16(rk.GetValue(VALUE_DR_POWER_SCANINTERVAL));
+                // A missing value reads as 1000; text that is no 32-bit number throws and yields
+                // 1000 too.
+                int value = Convert.ToInt32(rk.GetValue(VALUE_DR_POWER_SCANINTERVAL, 1000));
                 return value;
             }
             catch (Exception e)
