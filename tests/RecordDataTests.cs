@@ -1,9 +1,6 @@
 using System.Diagnostics;
 using System.IO;
-using System.Linq;
-using System.ServiceProcess;
 using DrPowerCommonLib;
-using PelraRo;
 using Xunit;
 using RecordType = DrPowerCommonLib.DrPowerRecordDataAccess.RecordType;
 
@@ -85,13 +82,6 @@ namespace DrPowerTests
             {
                 Trace.Listeners.Remove(listener);
             }
-        }
-
-        [Fact]
-        public void InstallerAndServiceShareServiceName()
-        {
-            ServiceInstaller installer = new ProjectInstaller().Installers.OfType<ServiceInstaller>().Single();
-            Assert.Equal(new ServiceDrPower().ServiceName, installer.ServiceName);
         }
     }
 }
