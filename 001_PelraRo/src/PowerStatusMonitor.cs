@@ -98,6 +98,9 @@ namespace PelraRo
                 briveriaMmanagementInvokePameterIn["device_id"] = BRIVERIA_DEVICEID;
                 briveriaManagementInvokePameterOut = briveriaManagement.InvokeMethod("device_status", briveriaMmanagementInvokePameterIn, null);
                 ctrlValue = Convert.ToUInt32(briveriaManagementInvokePameterOut["ctrl_param"]);
+                briveriaManagementInvokePameterOut.Dispose();
+                briveriaMmanagementInvokePameterIn.Dispose();
+                briveriaManagement.Dispose();
                 Trace.WriteLine("Out parameters Value: " + ctrlValue);
                 // Bit 0 of ctrl_param is the switch-on flag and bit 1 the low-voltage flag, so 0x3
                 // sets both and 0x2 gives low voltage only.

@@ -69,12 +69,13 @@ namespace PelraRo
         {
             try
             {
-                // Errors are logged and not rethrown, so the install carries on.
+                // Errors are logged and rethrown, so the install is rolled back and never committed.
                 base.Install(stateSaver);
             }
             catch(Exception ex)
             {
                 DrPowerCommonLib.DebugTool.WriteLine(ex.ToString());
+                throw;
             }
         }
 

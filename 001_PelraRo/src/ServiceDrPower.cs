@@ -109,6 +109,16 @@ namespace PelraRo
             return base.OnPowerEvent(powerStatus);
         }
 
+        protected override void OnPause()
+        {
+            m_PwrMonitor.StopMonitor();
+        }
+
+        protected override void OnContinue()
+        {
+            m_PwrMonitor.StartMonitor();
+        }
+
         protected override void OnStop()
         {
             try

@@ -63,6 +63,7 @@ namespace DrPowerCommonLib
                         rk.SetValue(VALUE_DR_POWER_ENABLE_NOTIFY, FlagValue.ToString(), RegistryValueKind.String);
                         break;
                 }
+                rk.Close();
                 // An enum value with no case writes nothing yet still reports true.
                 results = true;
             }
@@ -109,6 +110,7 @@ namespace DrPowerCommonLib
                         results = true;
                         break;
                 }
+                rk.Close();
             }
             catch (Exception e)
             {
@@ -123,10 +125,11 @@ namespace DrPowerCommonLib
         {
             try
             {
-                // Uses the default view rather than Registry32, so it can read a different key
-                // than SetDrPowerRecordData writes.
-                RegistryKey rk = Registry.LocalMachine.OpenSubKey(KEY_DR_POWER_SERVICE, false);
-                return Convert.ToBoolean(rk.GetValue(VALUE_DR_POWER_DEBUG));
+                // Reads the Registry32 view, where SetDrPowerRecordData writes the flag.
+                RegistryKey rk = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32).OpenSubKey(KEY_DR_POWER_SERVICE, false);
+                bool value = Convert.ToBoolean(rk.GetValue(VALUE_DR_POWER_DEBUG));
+                rk.Close();
+                return value;
             }
             catch (Exception e)
             {
@@ -143,6 +146,7 @@ namespace DrPowerCommonLib
                 // A missing value becomes an empty string via Convert.ToString, so the fallback
                 // below covers both missing and blank.
                 string value = Convert.ToString(rk.GetValue(VALUE_DR_POWER_VERSION)).Trim();
+                rk.Close();
                 if (value == string.Empty)
                     value = "1.0.1";
                 return value;
@@ -162,6 +166,7 @@ namespace DrPowerCommonLib
                 // A missing value reads as 1000; text that is no 32-bit number throws and yields
                 // 1000 too.
                 int value = Convert.ToInt32(rk.GetValue(VALUE_DR_POWER_SCANINTERVAL, 1000));
+                rk.Close();
                 return value;
             }
             catch (Exception e)

@@ -50,7 +50,7 @@ namespace System.Management
     {
     }
 
-    public class ManagementBaseObject
+    public class ManagementBaseObject : IDisposable
     {
         private readonly Dictionary<string, object> m_Properties = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
 
@@ -64,6 +64,11 @@ namespace System.Management
                 return value;
             }
             set { m_Properties[propertyName] = value; }
+        }
+
+        public void Dispose()
+        {
+            m_Properties.Clear();
         }
     }
 

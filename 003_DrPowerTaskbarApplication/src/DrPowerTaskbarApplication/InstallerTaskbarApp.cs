@@ -46,8 +46,8 @@ namespace DrPowerTaskbarApplication
         }
 
         /// <summary>
-        /// Errors from the base install are logged and swallowed, so setup goes on to Commit even
-        /// when this step fails.
+        /// Errors from the base install are logged and rethrown, so setup rolls back instead of
+        /// going on to Commit.
         /// </summary>
         public override void Install(IDictionary stateSaver)
         {
@@ -58,6 +58,7 @@ namespace DrPowerTaskbarApplication
             catch (Exception ex)
             {
                 DrPowerCommonLib.DebugTool.WriteLine(ex.ToString());
+                throw;
             }
         }
         
@@ -156,6 +157,7 @@ namespace DrPowerTaskbarApplication
                 // OpenSubKey returns null without write access; the resulting exception is caught
                 // and reported as false.
                 rk.SetValue("BRIVERIA Dr. Power", "\"" + FullPath + "\"");
+                rk.Close();
 
                 return true;
             }

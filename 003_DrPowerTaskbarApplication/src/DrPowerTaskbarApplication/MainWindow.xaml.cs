@@ -196,6 +196,8 @@ namespace DrPowerTaskbarApplication
         /// </summary>
         private void m_trNotify_Elapsed(object sender, ElapsedEventArgs e)
         {
+            // The reminder ends the snooze itself, whichever of it and the silent timer fires first.
+            m_bUserSetDelayNotify = false;
             ShowPopDailog();
         }
 
@@ -234,8 +236,9 @@ namespace DrPowerTaskbarApplication
             }
         }
         
-        ~MainWindow()
+        protected override void OnClosed(EventArgs e)
         {
+            base.OnClosed(e);
             try
             {
                 DrTaskbarIconInstance.Visibility = Visibility.Hidden;
