@@ -7,7 +7,7 @@ cd "$(dirname "$0")"
 : "${BRIVERIA_DEVICE:?name the device file, e.g. BRIVERIA_DEVICE=/tmp/briveria-device}"
 export BRIVERIA_DEVICE MONO_REGISTRY_PATH="${MONO_REGISTRY_PATH:-/tmp/briveria-registry}"
 export MONO_TRACE_LISTENER=Console.Out MONO_IOMAP=all
-dotnet build 001_PelraRo/src -nologo -v q
+dotnet build PelraRo/src -nologo -v q
 mkdir -p "$MONO_REGISTRY_PATH" && cp -rn stubs/registry/. "$MONO_REGISTRY_PATH"
 echo "Registry: $MONO_REGISTRY_PATH  Device: $BRIVERIA_DEVICE"
-exec mono-service --no-daemon -l:"$MONO_REGISTRY_PATH/PelraRo.lock" 001_PelraRo/src/bin/Debug/net48/PelraRo.exe
+exec mono-service --no-daemon -l:"$MONO_REGISTRY_PATH/PelraRo.lock" PelraRo/src/bin/Debug/net48/PelraRo.exe
