@@ -78,44 +78,44 @@ namespace PelraRo
 
         private DrPowerInfo GetPowerStatus()
         {
-            DrPowerInfo DrPowerInfo = new DrPowerInfo();
-            DrPowerInfo.FunctionEnable = false;
-            DrPowerInfo.LowVoltageDetected = false;
+            DrPowerInfo drPowerInfo = new DrPowerInfo();
+            drPowerInfo.FunctionEnable = false;
+            drPowerInfo.LowVoltageDetected = false;
 
             try
             {
                 string strInstanceName = String.Format("BRIVERIAManagement.InstanceName='{0}'", BriveriaManagementInstance);
                 ManagementObject briveriaManagement;
-                ManagementBaseObject briveriaManagementInvokePameterOut;
-                ManagementBaseObject briveriaMmanagementInvokePameterIn;
+                ManagementBaseObject briveriaManagementInvokeParameterOut;
+                ManagementBaseObject briveriaManagementInvokeParameterIn;
                 UInt32 ctrlValue;
                 Boolean bSwitchOn;
                 Boolean bLowVoltage;
 
                 briveriaManagement = new ManagementObject("root\\WMI", strInstanceName, null);
-                briveriaMmanagementInvokePameterIn = briveriaManagement.GetMethodParameters("device_status");
+                briveriaManagementInvokeParameterIn = briveriaManagement.GetMethodParameters("device_status");
                 // The device id must be passed as UInt32 to match the device_status parameter.
-                briveriaMmanagementInvokePameterIn["device_id"] = BRIVERIA_DEVICEID;
-                briveriaManagementInvokePameterOut = briveriaManagement.InvokeMethod("device_status", briveriaMmanagementInvokePameterIn, null);
-                ctrlValue = Convert.ToUInt32(briveriaManagementInvokePameterOut["ctrl_param"]);
-                briveriaManagementInvokePameterOut.Dispose();
-                briveriaMmanagementInvokePameterIn.Dispose();
+                briveriaManagementInvokeParameterIn["device_id"] = BRIVERIA_DEVICEID;
+                briveriaManagementInvokeParameterOut = briveriaManagement.InvokeMethod("device_status", briveriaManagementInvokeParameterIn, null);
+                ctrlValue = Convert.ToUInt32(briveriaManagementInvokeParameterOut["ctrl_param"]);
+                briveriaManagementInvokeParameterOut.Dispose();
+                briveriaManagementInvokeParameterIn.Dispose();
                 briveriaManagement.Dispose();
                 Trace.WriteLine("Out parameters Value: " + ctrlValue);
                 // Bit 0 of ctrl_param is the switch-on flag and bit 1 the low-voltage flag, so 0x3
                 // sets both and 0x2 gives low voltage only.
                 bSwitchOn = (ctrlValue & (UInt32)0x1) > (UInt32)0x0 ? true : false;
                 bLowVoltage = (ctrlValue & (UInt32)0x2) > (UInt32)0x0 ? true : false;
-                DrPowerInfo.FunctionEnable = bSwitchOn;
-                DrPowerInfo.LowVoltageDetected = bLowVoltage;
+                drPowerInfo.FunctionEnable = bSwitchOn;
+                drPowerInfo.LowVoltageDetected = bLowVoltage;
 
-                return DrPowerInfo;
+                return drPowerInfo;
             }
             catch (ManagementException mex)
             {
                 DrPowerCommonLib.DebugTool.WriteLine(mex.ToString());
                 // On failure both flags are still false, so that is what gets recorded.
-                return DrPowerInfo;
+                return drPowerInfo;
             }
 
         }

@@ -71,7 +71,7 @@ namespace DrPowerTaskbarApplication
             base.Commit(savedState);
             // Registration comes before launch; a failed registration returns false, which is
             // ignored, and the launch still happens.
-            ResiterApplicationRun();
+            RegisterApplicationRun();
             StartUpDrPowerTaskbarApplication();
         }
 
@@ -145,7 +145,7 @@ namespace DrPowerTaskbarApplication
         /// Writes the machine-wide Run value in the 64-bit view so the app starts at logon for
         /// every user, even when the installer runs as a 32-bit process.
         /// </summary>
-        public static bool ResiterApplicationRun()
+        public static bool RegisterApplicationRun()
         {
             try
             {

@@ -128,7 +128,7 @@ namespace DrPowerTaskbarApplication
 
             // Shows the alert at startup when the low-voltage flag is already set, since the
             // watcher only reports later changes.
-            ShowPopDailog();
+            ShowPopDialog();
         }
 
         private void m_trSilent_Elapsed(object sender, ElapsedEventArgs e)
@@ -155,9 +155,9 @@ namespace DrPowerTaskbarApplication
                 string text = string.Empty;
                 if (bFunctionFlag)
                 {
-                    string statuText = LowVoltageDetectedFlag ? "Caution" : "Normal";
+                    string statusText = LowVoltageDetectedFlag ? "Caution" : "Normal";
                     text = string.Format("BRIVERIA Dr. Power (Ver {0}) \nFunction : {1}\n" +
-                                         "Stauts : {2}", m_strVersionInfo, "Enabled", statuText);
+                                         "Stauts : {2}", m_strVersionInfo, "Enabled", statusText);
                 }
                 else
                 {
@@ -191,14 +191,14 @@ namespace DrPowerTaskbarApplication
         }
 
         /// <summary>
-        /// One-shot reminder: ShowPopDailog stops this timer first, and it is restarted only after
+        /// One-shot reminder: ShowPopDialog stops this timer first, and it is restarted only after
         /// the user picks a delay.
         /// </summary>
         private void m_trNotify_Elapsed(object sender, ElapsedEventArgs e)
         {
             // The reminder ends the snooze itself, whichever of it and the silent timer fires first.
             m_bUserSetDelayNotify = false;
-            ShowPopDailog();
+            ShowPopDialog();
         }
 
         private void DataMonitor_DrPowerEvent(object sender, EventArgs e)
@@ -225,7 +225,7 @@ namespace DrPowerTaskbarApplication
                         // alerts are enabled and no snooze is active.
                         if (bEnableNotifyFlag && !m_bUserSetDelayNotify)
                         {
-                            ShowPopDailog();
+                            ShowPopDialog();
                         }
                     }
                 }
@@ -271,7 +271,7 @@ namespace DrPowerTaskbarApplication
             }));
         }
 
-        public void ShowPopDailog()
+        public void ShowPopDialog()
         {
             // Stopped first so a pending reminder does not fire on top of a popup shown for a new
             // event.
