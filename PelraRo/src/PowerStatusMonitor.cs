@@ -89,8 +89,6 @@ namespace PelraRo
                 ManagementBaseObject briveriaManagementInvokeParameterOut;
                 ManagementBaseObject briveriaManagementInvokeParameterIn;
                 UInt32 ctrlValue;
-                Boolean bSwitchOn;
-                Boolean bLowVoltage;
 
                 briveriaManagement = new ManagementObject("root\\WMI", strInstanceName, null);
                 briveriaManagementInvokeParameterIn = briveriaManagement.GetMethodParameters("device_status");
@@ -104,10 +102,8 @@ namespace PelraRo
                 Trace.WriteLine("Out parameters Value: " + ctrlValue);
                 // Bit 0 of ctrl_param is the switch-on flag and bit 1 the low-voltage flag, so 0x3
                 // sets both and 0x2 gives low voltage only.
-                bSwitchOn = (ctrlValue & (UInt32)0x1) > (UInt32)0x0 ? true : false;
-                bLowVoltage = (ctrlValue & (UInt32)0x2) > (UInt32)0x0 ? true : false;
-                drPowerInfo.FunctionEnable = bSwitchOn;
-                drPowerInfo.LowVoltageDetected = bLowVoltage;
+                drPowerInfo.FunctionEnable = (ctrlValue & 0x1) > 0x0;
+                drPowerInfo.LowVoltageDetected = (ctrlValue & 0x2) > 0x0;
 
                 return drPowerInfo;
             }

@@ -32,8 +32,7 @@ namespace PelraRo
         {
             get
             {
-                Assembly exePath = Assembly.GetExecutingAssembly();
-                return (Path.GetDirectoryName(exePath.Location) + @"\");
+                return (Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + @"\");
             }
         }
 

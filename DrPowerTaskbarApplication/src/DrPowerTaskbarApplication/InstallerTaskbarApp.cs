@@ -86,7 +86,7 @@ namespace DrPowerTaskbarApplication
             Assembly MyBase = Assembly.GetExecutingAssembly();
 
             Trace.WriteLine("On Before Uninstall : " + MyBase.GetName().Name);
-            string AppName = string.Format("{0}", MyBase.GetName().Name.Trim());
+            string AppName = MyBase.GetName().Name.Trim();
             Trace.WriteLine("Application Name : " + AppName);
             
             Process[] myProcess = Process.GetProcessesByName(AppName);
@@ -115,8 +115,7 @@ namespace DrPowerTaskbarApplication
         {
             get
             {
-                Assembly MyBase = Assembly.GetExecutingAssembly();
-                return Path.GetDirectoryName(MyBase.Location) + @"\";
+                return Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + @"\";
             }
         }
 
